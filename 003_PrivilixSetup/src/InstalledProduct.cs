@@ -1,0 +1,10 @@
+namespace Privilix.Setup;
+
+/// <summary>
+/// One installed copy. Version is 0.0 when the stored version string does not parse.
+/// </summary>
+internal sealed record InstalledProduct(
+    string ProductCode,
+    Version Version,
+    string Location,
+    bool PerMachine);
