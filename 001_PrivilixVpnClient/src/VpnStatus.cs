@@ -22,3 +22,15 @@ public sealed record VpnStatus(
     bool OldTunnel,
     DateTimeOffset? SnapshotTakenAt,
     string? ServiceVersion);
+
+/// <summary>Where the tunnel stands, as the service reports it.</summary>
+public enum VpnState
+{
+    /// <summary>No setup link has been used on this PC yet.</summary>
+    NotActivated,
+    Disconnected,
+    Connecting,
+    Protected,
+    /// <summary>The last connection attempt ended in an error; VpnStatus.Error says which.</summary>
+    Failed,
+}
