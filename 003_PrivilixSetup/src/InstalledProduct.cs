@@ -7,4 +7,8 @@ internal sealed record InstalledProduct(
     string ProductCode,
     Version Version,
     string Location,
-    bool PerMachine);
+    bool PerMachine)
+{
+    /// <summary>Whether the engine still knows this product code (after a removal that reported a failure).</summary>
+    public bool StillThere() => Msi.Info(ProductCode, "VersionString").Length > 0;
+}

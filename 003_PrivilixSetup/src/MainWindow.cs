@@ -348,6 +348,7 @@ namespace Privilix.Setup
             var hwnd = new System.Windows.Interop.WindowInteropHelper(this).Handle;
             var run = new MsiRun();
             _run = run;
+            _job = job;
 
             // Worker progress is mapped into the 5–100% band because unpacking owns 0–5%. A worker
             // fraction of 0.5 shows as 0.05 + 0.95 × 0.5 = 0.525, or 53%. The update goes through
@@ -357,9 +358,21 @@ namespace Privilix.Setup
                 Dispatcher.BeginInvoke(new Action(() =>
                     SetProgress(0.05 + 0.95 * fraction, step)));
             }
+            run.Progress += SetFromWorker;
 
             try
             {
+                // The engine's log goes beside the unpacked package, where CleanOldTempCopies
+                // sweeps old ones.
+                Directory.CreateDirectory(Payload.TempFolder);
+                run.LogPath = Path.Combine(Payload.TempFolder, _theme.Id + "-" + job.ToString().ToLowerInvariant() + "-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".log");
+                // Update mode gets here at once, while the app that started the setup is still
+                // closing; a copy still open after that goes back to the start with a note.
+                if (!await WaitForAppToCloseAsync(TimeSpan.FromSeconds(30)))
+                {
+                    BackToStart(_theme.Short + " is still open. Close it, then try again.");
+                    return;
+                }
                 if (job == Job.Remove)
                 {
                     string product = _installed.ProductCode;
@@ -378,12 +391,10 @@ namespace Privilix.Setup
                 }
                 else
                 {
-                    string upgrade = await Task.Run(() => _payload.Extract(f => Dispatcher.BeginInvoke(
+                    // Extract returns the package file itself; a damaged or short copy throws, and the
+                    // catch below turns that into an error page.
+                    string msi = await Task.Run(() => _payload.Extract(f => Dispatcher.BeginInvoke(
                         new Action(() => SetProgress(0.05 * f, "Unpacking")))));
-                    // The extracted folder must contain Source.msi. Without it the run fails with
-                    // an IOException, which the catch below turns into an error page.
-                    string msi = Path.Combine(upgrade, "Source.msi");
-                    if (!File.Exists(msi)) throw new IOException("This setup is missing its installer.");
 
                     string commandLine = CommandLine(job, msi);
                     uint result = await Task.Run(() => run.Install(hwnd, msi, commandLine));
@@ -413,6 +424,8 @@ namespace Privilix.Setup
                 }
 
                 await AnimateRingTo(1);
+                // An update started by the app opens it again, as the done page says.
+                if (!removed && _options.Update && !_options.NoReopen) OpenApp();
                 ShowDone(removed);
             }
             catch (Exception e)

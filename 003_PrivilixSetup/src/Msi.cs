@@ -56,7 +56,8 @@ internal static class Msi
     /// </summary>
     public static List<InstalledProduct> Find(string upgradeCode)
     {
-        var found = new List<InstalledProduct>();
+        if (Known.TryGetValue(upgradeCode, out var known)) return known;
+        var found = Known[upgradeCode] = new List<InstalledProduct>();
         for (uint index = 0; ; index++)
         {
             // A product code is a braced GUID of 38 characters, plus one for the terminator.
@@ -74,6 +75,23 @@ internal static class Msi
         }
         return found;
     }
+
+    /// <summary>The copies Find has read, per upgrade code, until Refresh.</summary>
+    private static readonly Dictionary<string, List<InstalledProduct>> Known = new(StringComparer.OrdinalIgnoreCase);
+
+    /// <summary>Forgets the copies read so far, so that Find asks the engine again after a run.</summary>
+    public static void Refresh() => Known.Clear();
+
+    /// <summary>A failed run's result code, in the user's words.</summary>
+    public static string Explain(uint result) => result switch
+    {
+        UserExit => "It was cancelled, so nothing was changed.",
+        Fatal => "Windows Installer ran into an error and undid what it had changed.",
+        AnotherInstall => "Another installation is running. Wait until it has finished, then try again.",
+        NewerInstalled => "Another version of this product is already installed.",
+        RebootRequired => "Restart the PC to finish.",
+        _ => "Windows Installer stopped with result " + result + ".",
+    };
 
     public static string Info(string product, string property)
     {
