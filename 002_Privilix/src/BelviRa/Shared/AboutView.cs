@@ -6,29 +6,6 @@ using UIWindowsAboutColor = Windows.UI.Color;
 
 namespace BelviRa.Shared;
 
-/// <summary>One open source component, for the acknowledgements list.</summary>
-public sealed record AboutComponent(string Name, string Licence, string Url, string Use);
-
-/// <summary>Everything the About page shows, so both apps share one page and each keeps its own facts.</summary>
-public sealed class AboutInfo
-{
-    public string Product { get; init; } = "";
-    public string Tagline { get; init; } = "";
-    public string Version { get; init; } = "";
-    public string IconPath { get; init; } = "Assets\\AppIcon.png";
-    public UIWindowsAboutColor Accent { get; init; } = UIWindowsAboutColor.FromArgb(255, 0x2A, 0x7B, 0xE4);
-    public UIWindowsAboutColor AccentOnDark { get; init; } = UIWindowsAboutColor.FromArgb(255, 0x64, 0xA7, 0xFF);
-    public IReadOnlyList<string> WhatsNew { get; init; } = Array.Empty<string>();
-    public IReadOnlyList<string> Privacy { get; init; } = Array.Empty<string>();
-    public IReadOnlyList<AboutComponent> Components { get; init; } = Array.Empty<AboutComponent>();
-    /// <summary>The text of the app's own licence, fetched wherever that text lives.</summary>
-    public Func<string?>? Licence { get; init; }
-    /// <summary>The lines the copy button puts on the clipboard, after the name and version.</summary>
-    public Func<IEnumerable<string>>? Details { get; init; }
-    /// <summary>Asks whether a newer version exists. Null hides the button.</summary>
-    public Func<Task<string>>? CheckForUpdates { get; init; }
-}
-
 /// <summary>One About page for every BelviRa app, so they can share its look.</summary>
 public sealed class AboutView : UserControl
 {

@@ -28,6 +28,7 @@ public sealed partial class MainWindow : Window
     public MainWindow()
     {
         InitializeComponent();
+        BindViewModel();
         ViewModel.PropertyChanged += (_, e) =>
         {
             if (e.PropertyName == nameof(VpnViewModel.Section) && ViewModel.Section == "about")
@@ -46,6 +47,8 @@ public sealed partial class MainWindow : Window
         // This runs in the constructor before any panel can open, so it only meets folders left by
         // earlier runs.
         DeleteStaleAdminFolders();
+        // One admin server: the XGVPN_ADMIN_URL setting over the built-in one.
+        Enroll.Server = Environment.GetEnvironmentVariable("XGVPN_ADMIN_URL") is { Length: > 0 } admin ? admin : AdminServer;
         Enroll.PropertyChanged += async (_, e) =>
         {
             if (e.PropertyName == nameof(EnrollViewModel.AdminOpen)) { if (Enroll.AdminOpen) await OpenAdminAsync(); else CloseAdmin(); }
@@ -59,7 +62,7 @@ public sealed partial class MainWindow : Window
         };
         ViewModel.StateChanged += async state =>
         {
-            if (state == VpnState.Disconnected) await ViewModel.OfferCopiedLinkAsync();
+            if (state == VpnState.NotActivated) await ViewModel.OfferCopiedLinkAsync();
         };
     }
 
@@ -108,6 +111,13 @@ public sealed partial class MainWindow : Window
             Enroll.AdminOpen = false;
         }
         catch { }
+    }
+
+    /// <summary>A panel that could not load closes, as a refused mint does; a loaded page is read at once.</summary>
+    private async void OnAdminNavigationCompleted(WebView2 sender, CoreWebView2NavigationCompletedEventArgs args)
+    {
+        if (!args.IsSuccess) Enroll.AdminOpen = false;
+        else await ScanForLinkAsync();
     }
 
     private void CloseAdmin()
@@ -167,7 +177,7 @@ public sealed partial class MainWindow : Window
         // hidden.
         Halo.Opacity = 0;
         if (state == VpnState.Connecting) Add(_motion, SpinnerTurn, "Angle", 0, 360, 1.4, true);
-        if (state == VpnState.Connected)
+        if (state == VpnState.Protected)
         {
             Add(_motion, HaloScale, "ScaleX", .82, 1, 2.2, true);
             Add(_motion, HaloScale, "ScaleY", .82, 1, 2.2, true);
@@ -210,8 +220,8 @@ public sealed partial class MainWindow : Window
     /// Binding updates from the view model also raise Toggled, so the command runs only when the
     /// switch and the view model disagree. Otherwise every one-way update would execute it again.
     /// </summary>
-    private void Ads_Toggled(object sender, RoutedEventArgs e) { if (AdsSwitch.IsOn != ViewModel.BlockAds) ViewModel.SetBlockAdsCommand.Execute(AdsSwitch.IsOn); }
-    private void Threats_Toggled(object sender, RoutedEventArgs e) { if (ThreatsSwitch.IsOn != ViewModel.BlockThreats) ViewModel.SetBlockThreatsCommand.Execute(ThreatsSwitch.IsOn); }
-    private void Auto_Toggled(object sender, RoutedEventArgs e) { if (AutoSwitch.IsOn != ViewModel.AutoConnect) ViewModel.SetAutoConnectCommand.Execute(AutoSwitch.IsOn); }
+    private void Ads_Toggled(object sender, RoutedEventArgs e) { if (BlockAdsSwitch.IsOn != ViewModel.BlockAds) ViewModel.SetBlockAdsCommand.Execute(BlockAdsSwitch.IsOn); }
+    private void Threats_Toggled(object sender, RoutedEventArgs e) { if (BlockThreatsSwitch.IsOn != ViewModel.BlockThreats) ViewModel.SetBlockThreatsCommand.Execute(BlockThreatsSwitch.IsOn); }
+    private void Auto_Toggled(object sender, RoutedEventArgs e) { if (AutoConnectSwitch.IsOn != ViewModel.AutoConnect) ViewModel.SetAutoConnectCommand.Execute(AutoConnectSwitch.IsOn); }
     private void Exit_Click(object sender, RoutedEventArgs e) => Application.Current.Exit();
 }

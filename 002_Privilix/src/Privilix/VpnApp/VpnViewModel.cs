@@ -244,8 +244,15 @@ public sealed partial class VpnViewModel : ObservableObject
         }
     }
 
+    /// <summary>Sets this PC up with the link the admin panel handed over, as the Set up button does.</summary>
+    public Task EnrollByPayloadAsync(string payload)
+    {
+        LinkText = payload;
+        return ActivateAsync();
+    }
+
     /// <summary>
-    /// The Welcome screen's invitation: when the clipboard holds text, lift it as
+    /// The Welcome screen's invitation: when the clipboard holds a setup link, lift it as
     /// "found in your clipboard". Content only, no clipboard history permission —
     /// reading it never touches whatever else is stored there.
     /// </summary>
@@ -256,10 +263,14 @@ public sealed partial class VpnViewModel : ObservableObject
         {
             return;
         }
-        string text = await package.GetTextAsync();
-        // Whatever text the clipboard holds is put in the box, not only a link; ActivateAsync
-        // checks nothing more than that it is not blank.
-        LinkText = text.Trim();
+        string text = (await package.GetTextAsync()).Trim();
+        // Only a link this app acts on is offered; any other text leaves the box as it is.
+        if (SetupLinks.Parse(text) is null)
+        {
+            return;
+        }
+        LinkText = text;
+        FoundLink = true;
     }
 
     /// <summary>
@@ -378,9 +389,10 @@ public sealed partial class VpnViewModel : ObservableObject
         // A missing or zero speed falls back to 8 Mbit/s, so the text always names a cap.
         long cap = mbps > 0 ? mbps : 8;
         long until = Num(e, "saveDataUntil");
-        // saveDataUntil is Unix seconds; a missing value reads as 0, which would show the local
-        // time of 1 January 1970.
-        SaveDataText = SaveData
+        // saveDataUntil is Unix seconds; a missing value (0) means it stays on until turned off.
+        SaveDataText = SaveData && until == 0
+            ? $"On until you turn it off: this PC is capped at {cap} Mbit/s each way."
+            : SaveData
             ? $"On until {DateTimeOffset.FromUnixTimeSeconds(until).ToLocalTime():HH:mm}: this PC is capped at {cap} Mbit/s each way, then it switches itself off."
             : $"Off: full speed. On, it caps this PC at {cap} Mbit/s each way, so videos stream in standard quality and use about a third of the data.";
 
@@ -575,8 +587,7 @@ public sealed partial class VpnViewModel : ObservableObject
     {
         Problem = string.Empty;
         Note = string.Empty;
-        // Busy is still cleared in finally even when it was never set, so a switch can end another
-        // command's busy state early.
+        // Only a call that set Busy clears it, so a switch never ends another command's busy state.
         if (busy is not null)
         {
             Busy = true;
@@ -609,7 +620,10 @@ public sealed partial class VpnViewModel : ObservableObject
         }
         finally
         {
-            Busy = false;
+            if (busy is not null)
+            {
+                Busy = false;
+            }
         }
     }
 
