@@ -12,14 +12,14 @@ namespace Privilix.Stubs;
 internal sealed class ServiceStandIn
 {
     private static readonly TimeSpan Handshake = TimeSpan.FromSeconds(2);
-    private readonly HttpClient _server;
+    private readonly HttpClient _http;
     private readonly IReadOnlySet<string> _hosts;
     private readonly Lock _lock = new();
     /// <summary>The machine's network settings when the service started, where it can read them.</summary>
     private readonly SortedDictionary<string, string>? _baseline = Snapshot();
     private readonly DateTimeOffset _baselineAt = DateTimeOffset.UtcNow;
     private VpnState _state = VpnState.NotActivated;
-    private string? _device, _link;
+    private string? _device, _server;
     private DateTimeOffset? _since, _connectingAt;
     private bool _autoConnect;
     /// <summary>A tunnel left by WireGuard for Windows, until the app retires it.</summary>
@@ -27,7 +27,7 @@ internal sealed class ServiceStandIn
 
     public ServiceStandIn(Uri server)
     {
-        _server = new HttpClient { BaseAddress = server };
+        _http = new HttpClient { BaseAddress = server };
         // Links on the stand-in server's own host are accepted as well as the product's.
         _hosts = new HashSet<string>(SetupLinks.TrustedHosts, StringComparer.OrdinalIgnoreCase) { server.Host };
     }
@@ -72,7 +72,7 @@ internal sealed class ServiceStandIn
                 "status" => (true, string.Empty),
                 "activate" => Activate(request.Link),
                 "connect" when _state == VpnState.NotActivated => (false, "Set up this PC first."),
-                "connect" => Move(VpnState.Connecting, "Connecting to " + new Uri(_link!).Host + "…"),
+                "connect" => Move(VpnState.Connecting, "Connecting to " + new Uri(_server!).Host + "…"),
                 "disconnect" when _state == VpnState.NotActivated => (false, "This PC is not set up."),
                 "disconnect" => Move(VpnState.Disconnected, "The VPN is off."),
                 "autoconnect" => AutoConnect(request.On == true),
@@ -92,15 +92,15 @@ internal sealed class ServiceStandIn
             _state = VpnState.Protected;
             _since = DateTimeOffset.UtcNow;
         }
-        return new VpnStatus(_state, _device, _link is null ? null : SetupLinks.Parse(_link, _hosts)?.Server, null, null, _since,
+        return new VpnStatus(_state, _device, _server, null, null, _since,
             0, 0, _since, null, null, _autoConnect, _oldTunnel, _baseline is null ? null : _baselineAt, "stand-in");
     }
 
     private (bool, string) Activate(string? link)
     {
-        if (SetupLinks.Parse(link, _hosts) is null)
+        if (SetupLinks.Parse(link, _hosts) is not { } parsed)
             return (false, "That is not a BelviRa setup link. Paste the whole link your administrator sent.");
-        _link = link!.Trim();
+        _server = parsed.Server;
         _device = Environment.MachineName;
         return Move(VpnState.Disconnected, "This PC is set up. Switch the VPN on when you like.");
     }
@@ -127,7 +127,7 @@ internal sealed class ServiceStandIn
 
     private (bool, string) Remove()
     {
-        _link = _device = null;
+        _server = _device = null;
         return Move(VpnState.NotActivated, "This PC is removed and its keys are deleted.");
     }
 
@@ -153,7 +153,7 @@ internal sealed class ServiceStandIn
         try
         {
             using var body = new StringContent(request.Body?.GetRawText() ?? "{}", Encoding.UTF8, "application/json");
-            using var response = await _server.PostAsync(request.Path, body);
+            using var response = await _http.PostAsync(request.Path, body);
             var json = await response.Content.ReadAsStringAsync();
             lock (_lock) return new VpnReply(response.IsSuccessStatusCode, $"The server answered {(int)response.StatusCode}.", Status(), json);
         }
