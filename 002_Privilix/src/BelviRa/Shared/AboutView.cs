@@ -15,6 +15,9 @@ public sealed class AboutView : UserControl
     private readonly bool _scroll;
     private TextBlock? _updateStatus;
     private Button? _checkButton;
+    // What the check last said and whether one runs, kept here so a rebuilt tree starts from them.
+    private string? _updateText;
+    private bool _checking;
 
     public AboutView(AboutInfo info, bool scroll = true)
     {
@@ -23,7 +26,7 @@ public sealed class AboutView : UserControl
         Content = Build();
         // Rebuilding the whole tree is how the theme change reaches the accent colours, which are
         // baked into brushes when each element is made. It also replaces _checkButton and
-        // _updateStatus, so a check still running writes to the old controls.
+        // _updateStatus, so a check still running reads them again when its answer arrives.
         ActualThemeChanged += (_, _) => Content = Build();
     }
 
@@ -98,7 +101,7 @@ public sealed class AboutView : UserControl
         var actions = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 10, Margin = new Thickness(0, 16, 0, 0) };
         if (_info.CheckForUpdates != null)
         {
-            _checkButton = new Button { Content = Labelled("\uE895", "Check for updates"), Style = (Style)Application.Current.Resources["AccentButtonStyle"], Padding = new Thickness(16, 8, 16, 8) };
+            _checkButton = new Button { Content = Labelled("\uE895", "Check for updates"), Style = (Style)Application.Current.Resources["AccentButtonStyle"], Padding = new Thickness(16, 8, 16, 8), IsEnabled = !_checking };
             // The accent button normally takes its colour from the app's palette resources; using the
             // product colour instead, with the text colour yoked to the theme so it stays readable,
             // is what makes each app's button its own.
@@ -117,7 +120,7 @@ public sealed class AboutView : UserControl
         actions.Children.Add(copy);
         text.Children.Add(actions);
 
-        _updateStatus = new TextBlock { FontSize = 13, Foreground = Sys("TextFillColorSecondaryBrush"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 8, 0, 0), Visibility = Visibility.Collapsed };
+        _updateStatus = new TextBlock { FontSize = 13, Foreground = Sys("TextFillColorSecondaryBrush"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 8, 0, 0), Text = _updateText ?? "", Visibility = _updateText == null ? Visibility.Collapsed : Visibility.Visible };
         text.Children.Add(_updateStatus);
 
         Grid.SetColumn(text, 1);
@@ -138,15 +141,23 @@ public sealed class AboutView : UserControl
         if (_info.CheckForUpdates == null || _updateStatus == null || _checkButton == null) return;
         // The button stays disabled until the check ends, so a second click cannot start a second
         // check while one is pending.
+        _checking = true;
         _checkButton.IsEnabled = false;
-        _updateStatus.Visibility = Visibility.Visible;
-        _updateStatus.Text = "Checking…";
+        ShowUpdate("Checking…");
         // The callback's string is shown as it is, so the same line reports both "up to date" and
         // "new version" results.
-        try { _updateStatus.Text = await _info.CheckForUpdates(); }
+        try { ShowUpdate(await _info.CheckForUpdates()); }
         catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or IOException or InvalidOperationException)
-        { _updateStatus.Text = "The update server could not be reached just now. The app works as before."; }
-        finally { _checkButton.IsEnabled = true; }
+        { ShowUpdate("The update server could not be reached just now. The app works as before."); }
+        finally { _checking = false; _checkButton.IsEnabled = true; }
+    }
+
+    /// <summary>Writes to the status line on screen now, which a theme change may have replaced during the check.</summary>
+    private void ShowUpdate(string text)
+    {
+        _updateText = text;
+        _updateStatus!.Text = text;
+        _updateStatus.Visibility = Visibility.Visible;
     }
 
     private void CopyDetails(Button button)
