@@ -33,6 +33,7 @@ namespace Privilix.Setup
         private bool _dark;
         private string _chosenFolder = "";
         private string _logPath = "";
+        private string _heldNote = "";
 
         [DllImport("dwmapi.dll", EntryPoint = "DwmSetWindowAttribute")]
         private static extern int DwmSetWindowAttribute(nint hwnd, int attribute, ref int value, int size);
@@ -133,9 +134,9 @@ namespace Privilix.Setup
             }
             else if (_installed.Version == _payloadVersion)
             {
-                // In update mode, the same version needs no work, so the app is relaunched and
-                // setup closes without showing a page.
-                if (_options.Update) { OpenApp(); Close(); }
+                // In update mode, the same version needs no work, so the app is relaunched (unless
+                // /noreopen) and setup closes without showing a page.
+                if (_options.Update) { if (!_options.NoReopen) OpenApp(); Close(); }
                 else ShowMaintain(canRepair: true);
             }
             else
@@ -253,7 +254,7 @@ namespace Privilix.Setup
             Show(StepProgress);
         }
 
-        private void ShowDone(bool removed, bool already = false)
+        private void ShowDone(bool removed, bool already = false, bool restart = false)
         {
             DoneTitle.Text = removed
                 ? (already ? _theme.Product + " is not installed" : _theme.Product + " has been removed")
@@ -263,6 +264,7 @@ namespace Privilix.Setup
             DoneText.Text = removed
                 ? (already ? "There is nothing to remove." : "Thank you for using it. You can install it again any time from belvira.example.")
                 : (_options.Update && !_options.NoReopen ? _theme.Short + " opens again by itself." : "Find it in the Start menu and on your desktop.");
+            if (restart) DoneText.Text += " " + Msi.Explain(Msi.RebootRequired);
             OpenAppLabel.Text = "Open " + _theme.Short;
             OpenAppButton.Visibility = removed ? Visibility.Collapsed : Visibility.Visible;
             DoneCloseButton.Style = (Style)FindResource(removed ? "Primary" : "Secondary");
@@ -343,6 +345,8 @@ namespace Privilix.Setup
 
         private async Task RunAsync(Job job)
         {
+            // The running-app note belongs to the pages whose buttons it locks, not to the run.
+            StopWatchingRunningApp();
             ShowProgress(job);
             _busy = true;
             var hwnd = new System.Windows.Interop.WindowInteropHelper(this).Handle;
@@ -378,11 +382,12 @@ namespace Privilix.Setup
                     string product = _installed.ProductCode;
                     uint removeResult = await Task.Run(() => run.Remove(hwnd, product));
                     _logPath = run.LogPath;
-                    // A nonzero removal result still counts as success when the product is no
+                    // A failed removal result still counts as success when the product is no
                     // longer registered. Only a removal that leaves the product behind shows the
                     // error.
-                    if (removeResult != 0 && !_installed.StillThere()) removeResult = 0;
-                    if (removeResult != 0)
+                    if (!Msi.Finished(removeResult) && !_installed.StillThere()) removeResult = 0;
+                    ExitCode = (int)removeResult;
+                    if (!Msi.Finished(removeResult))
                     {
                         ShowError("Could not remove " + _theme.Product,
                             Msi.Explain(removeResult), Details(removeResult, run), retry: false);
@@ -399,7 +404,8 @@ namespace Privilix.Setup
                     string commandLine = CommandLine(job, msi);
                     uint result = await Task.Run(() => run.Install(hwnd, msi, commandLine));
                     _logPath = run.LogPath;
-                    if (result != 0)
+                    ExitCode = (int)result;
+                    if (!Msi.Finished(result))
                     {
                         ShowError(job == Job.Upgrade ? "Could not update " + _theme.Product :
                             job == Job.Repair ? "Could not repair " + _theme.Product :
@@ -417,6 +423,7 @@ namespace Privilix.Setup
                 // A zero result with no product registered is still treated as a failure.
                 if (!removed && !present)
                 {
+                    ExitCode = (int)Msi.Fatal;
                     ShowError("Nothing was installed",
                         "The installer finished, but " + _theme.Short + " is not on this PC. Open the log for details.",
                         Details(0, run), retry: true);
@@ -426,13 +433,14 @@ namespace Privilix.Setup
                 await AnimateRingTo(1);
                 // An update started by the app opens it again, as the done page says.
                 if (!removed && _options.Update && !_options.NoReopen) OpenApp();
-                ShowDone(removed);
+                ShowDone(removed, restart: ExitCode == Msi.RebootRequired);
             }
             catch (Exception e)
             {
                 // The log path is taken here too, so Open log works after an exception thrown
                 // before or during the run.
                 _logPath = run.LogPath;
+                ExitCode = (int)Msi.Fatal;
                 ShowError(job == Job.Upgrade ? "Could not update " + _theme.Product :
                     "Could not finish", e.Message, Details(0, run), retry: true);
             }
@@ -504,15 +512,13 @@ namespace Privilix.Setup
             // After the app is found running, the page matching the current job is shown again. A
             // removal goes back to its confirmation, and repair is offered only when there is a
             // payload.
+            _heldNote = note;
             if (_installed == null) ShowWelcome();
             else if (_job == Job.Remove) ShowRemove();
             else if (_job == Job.Upgrade) ShowWelcome();
             else ShowMaintain(canRepair: _payload != null);
-            RunningNote.Visibility = Visibility.Visible;
-            RunningText.Text = note;
-            // Hiding the close button here lasts only until the next watcher tick, which shows it
-            // again.
-            CloseAppButton.Visibility = Visibility.Collapsed;
+            // The watcher shows the note, on the maintain page too, until the app has closed.
+            WatchRunningApp();
         }
 
         // ----- The app ------------------------------------------------------
@@ -537,11 +543,11 @@ namespace Privilix.Setup
         private void WatchingApp()
         {
             bool running = RunningApp().Length > 0;
+            // BackToStart's note, with the close button hidden, stays until the app has closed.
+            if (!running) _heldNote = "";
             RunningNote.Visibility = running ? Visibility.Visible : Visibility.Collapsed;
-            // The close button is made visible again on every tick, which undoes the hiding done
-            // in BackToStart.
-            CloseAppButton.Visibility = Visibility.Visible;
-            RunningText.Text = _theme.Short + " is open. Save your work and close it to continue.";
+            CloseAppButton.Visibility = _heldNote.Length == 0 ? Visibility.Visible : Visibility.Collapsed;
+            RunningText.Text = _heldNote.Length > 0 ? _heldNote : _theme.Short + " is open. Save your work and close it to continue.";
             InstallButton.IsEnabled = !running;
             // Install here needs both a valid folder and no running copy of the app.
             FolderInstallButton.IsEnabled = !running && _chosenFolder.Length > 0;
@@ -552,6 +558,7 @@ namespace Privilix.Setup
         {
             _runningTimer?.Stop();
             _runningTimer = null;
+            RunningNote.Visibility = Visibility.Collapsed;
         }
 
         /// <summary>

@@ -20,6 +20,9 @@ internal static class Msi
     public const uint AnotherInstall = 1618;
     public const uint NewerInstalled = 1638;
 
+    /// <summary>A run that did its work; REBOOT=ReallySuppress turns a needed restart into 3010.</summary>
+    public static bool Finished(uint result) => result is Success or RebootRequired;
+
     [DllImport("msi.dll", CharSet = CharSet.Unicode)]
     private static extern uint MsiEnumRelatedProducts(string upgradeCode, uint reserved, uint index, StringBuilder productCode);
 

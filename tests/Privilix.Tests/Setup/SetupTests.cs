@@ -16,6 +16,15 @@ public class SetupTests
         => Assert.Equal(shown, MsiRun.Friendly(actionStart));
 
     [Fact]
+    public void Msi_CountsARestartPendingRunAsFinishedAndNothingElseThatFailed()
+    {
+        Assert.True(Msi.Finished(Msi.Success));
+        Assert.True(Msi.Finished(Msi.RebootRequired));
+        Assert.False(Msi.Finished(Msi.UserExit));
+        Assert.False(Msi.Finished(Msi.Fatal));
+    }
+
+    [Fact]
     public void Options_ReadsTheSwitchesRelaunchFromTempWrites()
     {
         var options = Options.Parse(["/Uninstall", "/fromtemp"]);
