@@ -516,9 +516,9 @@ namespace Privilix.Setup
             if (_installed == null) ShowWelcome();
             else if (_job == Job.Remove) ShowRemove();
             else if (_job == Job.Upgrade) ShowWelcome();
-            else ShowMaintain(canRepair: _payload != null);
-            // The watcher shows the note, on the maintain page too, until the app has closed.
-            WatchRunningApp();
+            // The watcher shows the note until the app has closed; welcome and remove start it
+            // themselves, maintain does not.
+            else { ShowMaintain(canRepair: _payload != null); WatchRunningApp(); }
         }
 
         // ----- The app ------------------------------------------------------
