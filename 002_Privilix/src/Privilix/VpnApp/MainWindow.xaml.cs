@@ -80,9 +80,12 @@ public sealed partial class MainWindow : Window
                 new { adminToken = Enroll.AdminToken });
             // Setting AdminOpen to false closes the panel through the same handler as the user.
             if (!response.IsSuccessStatusCode) { Enroll.AdminOpen = false; return; }
-            var json = JsonDocument.Parse(await response.Content.ReadAsStringAsync());
+            using var json = JsonDocument.Parse(await response.Content.ReadAsStringAsync());
             // A missing "session" property throws, and the catch then closes the panel.
             var session = json.RootElement.GetProperty("session").GetString() ?? "";
+            // The panel may have been closed, or closed and opened again, while the mint was out;
+            // only a panel that is open and has no page yet gets one.
+            if (!Enroll.AdminOpen || _web is not null) return;
             _webFolder = Privilix.VpnApp.Services.WebUi.Prepare(Enroll.Server, session);
             _web = new WebView2 { Source = new Uri(SystemPath.Combine(_webFolder, Privilix.VpnApp.Services.WebUi.Entry)) };
             _web.NavigationCompleted += OnAdminNavigationCompleted;

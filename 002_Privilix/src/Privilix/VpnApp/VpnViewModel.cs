@@ -30,6 +30,8 @@ public sealed partial class VpnViewModel : ObservableObject
     /// <summary>The newest release found by the last check, kept until the install button is pressed.</summary>
     private UpdateManifest? _update;
     private DateTimeOffset _serverAt = DateTimeOffset.MinValue;
+    /// <summary>Status requests numbered as sent, and the newest whose answer has been drawn.</summary>
+    private long _statusAsked, _statusDrawn;
 
     /// <summary>
     /// Asks the user to confirm: title, text and the button's label.
@@ -100,8 +102,8 @@ public sealed partial class VpnViewModel : ObservableObject
         _poll = queue.CreateTimer();
         _poll.Interval = TimeSpan.FromMilliseconds(1500);
         // A tick does not wait for the previous refresh, so with a 5 s pipe timeout and a 1.5 s
-        // interval several status requests can be out at once; each one applies whatever it gets
-        // back.
+        // interval several status requests can be out at once; an answer older than one already
+        // drawn is dropped.
         _poll.Tick += async (_, _) => await RefreshAsync();
         _poll.Start();
 
@@ -138,6 +140,7 @@ public sealed partial class VpnViewModel : ObservableObject
     private async Task RefreshAsync()
     {
         VpnReply reply;
+        long asked = ++_statusAsked;
         try
         {
             // Five seconds, shorter than the 60 s given to connect or restore, because a status
@@ -153,8 +156,9 @@ public sealed partial class VpnViewModel : ObservableObject
         }
 
         ServiceMissing = false;
-        if (reply.Status is not null)
+        if (reply.Status is not null && asked > _statusDrawn)
         {
+            _statusDrawn = asked;
             Apply(reply.Status);
         }
     }
@@ -258,6 +262,12 @@ public sealed partial class VpnViewModel : ObservableObject
     /// </summary>
     public async Task OfferCopiedLinkAsync()
     {
+        // Text the user typed, pasted or changed in the box is theirs; only an empty box or an
+        // earlier offer is filled.
+        if (LinkText.Length > 0 && !FoundLink)
+        {
+            return;
+        }
         var package = Clipboard.GetContent();
         if (!package.Contains(StandardDataFormats.Text))
         {
@@ -272,6 +282,9 @@ public sealed partial class VpnViewModel : ObservableObject
         LinkText = text;
         FoundLink = true;
     }
+
+    /// <summary>An edited or replaced link is no longer the one found in the clipboard.</summary>
+    partial void OnLinkTextChanged(string value) => FoundLink = false;
 
     /// <summary>
     /// What Activate supports: the clipboard is deleted once this PC is set up.
@@ -345,9 +358,10 @@ public sealed partial class VpnViewModel : ObservableObject
                 ServerProblem = reply.Message;
                 return null;
             }
-            // Cloned, so the element stays valid on its own after the document it was read from.
-            var holder = JsonDocument.Parse(reply.Json).RootElement;
-            JsonElement e = holder.Clone();
+            // Cloned, so the element stays valid on its own after the document it was read from is
+            // disposed.
+            using var holder = JsonDocument.Parse(reply.Json);
+            JsonElement e = holder.RootElement.Clone();
             // A reply whose "ok" is missing or not true counts as a server problem, shown with its
             // message or, without one, the service's.
             ServerProblem = Bool(e, "ok") ? string.Empty : Str(e, "message") ?? reply.Message;
@@ -599,6 +613,8 @@ public sealed partial class VpnViewModel : ObservableObject
             VpnReply reply = await (call?.Invoke() ?? VpnPipe.SendAsync(request, CancellationToken.None, 60_000));
             if (reply.Status is not null)
             {
+                // A command's answer is newer than any status request still out.
+                _statusDrawn = _statusAsked;
                 Apply(reply.Status);
             }
             if (reply.Ok)
