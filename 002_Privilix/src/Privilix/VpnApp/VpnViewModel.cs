@@ -511,6 +511,8 @@ public sealed partial class VpnViewModel : ObservableObject
             }
             if (reply.Status is not null)
             {
+                // As in RunAsync, this answer is newer than any status request still out.
+                _statusDrawn = _statusAsked;
                 Apply(reply.Status);
             }
         }
