@@ -1,7 +1,7 @@
 using Privilix.VpnClient;
 
 // Prints what the library makes of a WireGuard .conf file:
-//   dotnet run --project 001_PrivilixVpnClient/example -- tunnel.conf [--underlay 1492] [--link URL]
+//   dotnet run --project Privilix.VpnClient/example -- tunnel.conf [--underlay 1492] [--link URL]
 if (args.Length == 0)
 {
     Console.Error.WriteLine("usage: example <file.conf> [--underlay MTU] [--link URL]");
