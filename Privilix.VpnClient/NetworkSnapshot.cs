@@ -118,11 +118,11 @@ public static class NetworkSnapshot
 
         // DNS policy rules, the second place an install redirects resolution.
         var policies = new List<string>();
-        foreach (var base_ in new[] {
+        foreach (var policyRoot in new[] {
             @"SOFTWARE\Policies\Microsoft\Windows NT\DNSClient\DnsPolicyConfig",
             @"SYSTEM\CurrentControlSet\Services\Dnscache\Parameters\DnsPolicyConfig"})
         {
-            using var k = Open(Microsoft.Win32.Registry.LocalMachine, base_);
+            using var k = Open(Microsoft.Win32.Registry.LocalMachine, policyRoot);
             policies.AddRange(k?.GetSubKeyNames() ?? []);
         }
         // Subkey names from both policy roots are sorted ordinally and joined, so the value is
@@ -157,7 +157,7 @@ public static class NetworkSnapshot
         using var store = Open(Microsoft.Win32.Registry.LocalMachine, @"SYSTEM\DriverDatabase\DriverPackages");
         // Any driver store package whose name starts with wireguard.inf_ counts. Several versions
         // still yield the single key driver:wireguard.
-        if (store?.GetSubKeyNames().Where(n => n.StartsWith("wireguard.inf_", StringComparison.OrdinalIgnoreCase)).ToList().Count > 0)
+        if (store?.GetSubKeyNames().Any(n => n.StartsWith("wireguard.inf_", StringComparison.OrdinalIgnoreCase)) == true)
             o["driver:wireguard"] = "in the driver store";
 
         // Adapters and network profiles carrying our name.

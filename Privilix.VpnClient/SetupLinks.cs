@@ -77,7 +77,8 @@ public static class SetupLinks
         var opened = Open(link.Secret, Text(body, "nonce"), Text(body, "ciphertext"));
         // Older API builds sealed the raw configuration; newer ones seal the
         // {config, app} pair so a participant's credential is enrolled too.
-        string config = opened, appCredential = null!;
+        string config = opened;
+        string? appCredential = null;
         // A leading '{' marks the {config, app} envelope; any other text is taken as the
         // configuration itself.
         if (opened.TrimStart().StartsWith('{'))

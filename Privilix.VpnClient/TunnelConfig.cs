@@ -28,7 +28,7 @@ public sealed record TunnelConfig(byte[] PrivateKey, IReadOnlyList<IpPrefix> Add
             if (section != "peer") return;
             if (publicKey is null || endpoint is null) throw new FormatException("A [Peer] section needs PublicKey and Endpoint.");
 
-            var (host, port) = TunnelConfig.SplitEndpoint(endpoint);
+            var (host, port) = SplitEndpoint(endpoint);
             peers.Add(new TunnelPeer(publicKey, psk, host, port, allowed.ToArray(), keepalive));
             // Resetting keeps a later [Peer] from inheriting this one's key, endpoint, ranges or
             // keepalive.
@@ -53,7 +53,7 @@ public sealed record TunnelConfig(byte[] PrivateKey, IReadOnlyList<IpPrefix> Add
             // Keys match case-insensitively; keys seen before any header have a null section and
             // fall to the default.
             switch (section, key.ToLowerInvariant()) {
-                case ("interface", "privatekey"): privateKey = TunnelConfig.Key(value, "PrivateKey"); break;
+                case ("interface", "privatekey"): privateKey = Key(value, "PrivateKey"); break;
                 case ("interface", "address"):
                     foreach (var address in List(value))
                         addresses.Add(IpPrefix.Parse(address));
@@ -64,8 +64,8 @@ public sealed record TunnelConfig(byte[] PrivateKey, IReadOnlyList<IpPrefix> Add
                     dns.AddRange(List(value).Where(v => IPAddress.TryParse(v, out _)).Select(IPAddress.Parse));
                     break;
                 case ("interface", "mtu"): mtu = int.Parse(value, CultureInfo.InvariantCulture); break;
-                case ("peer", "publickey"): publicKey = TunnelConfig.Key(value, "PublicKey"); break;
-                case ("peer", "presharedkey"): psk = TunnelConfig.Key(value, "PresharedKey"); break;
+                case ("peer", "publickey"): publicKey = Key(value, "PublicKey"); break;
+                case ("peer", "presharedkey"): psk = Key(value, "PresharedKey"); break;
                 case ("peer", "endpoint"): endpoint = value; break;
                 case ("peer", "allowedips"):
                     foreach (var acl in List(value))

@@ -51,7 +51,7 @@ public static class TunnelMtu
                 continue;
             // Both metrics are widened to long first, so two large uint metrics add without
             // wrapping.
-            var metric = (long) r.Metric + (long) i.Metric;
+            var metric = (long) r.Metric + i.Metric;
             // Strict less-than keeps the first route seen on a tie. For example, metrics 0+25 and
             // 10+15 both give 25, and the earlier route stays.
             if (metric < bestMetric)
@@ -72,9 +72,9 @@ public static class TunnelMtu
     {
         try
         {
-            // 23 and 2 are the Windows address family values for IPv6 and IPv4. Any family other
-            // than IPv6 is treated as IPv4.
-            var family = endpointFamily == AddressFamily.InterNetworkV6 ? (ushort) 23 : (ushort) 2;
+            // The IP helper tables take the Windows address family values. Any family other than
+            // IPv6 is treated as IPv4.
+            var family = (ushort)(endpointFamily == AddressFamily.InterNetworkV6 ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork);
             var under = Underlying(IpConfig.ForwardRows(), IpConfig.Interfaces(), ownLuid, family);
             // With no eligible route, 0 is passed and FromUnderlying returns Max, the 1500-byte
             // Ethernet case.
