@@ -41,9 +41,9 @@ namespace Privilix.VpnApp
 
             Bind(SaveDataOffButton, ButtonBase.CommandProperty, nameof(VpnViewModel.SaveDataOffCommand), BindingMode.OneTime);
             // All three buttons run the same SaveDataForCommand object.
-            Bind(SaveDataForFirstButton, ButtonBase.CommandProperty, nameof(VpnViewModel.SaveDataForCommand), BindingMode.OneTime);
-            Bind(SaveDataForSecondButton, ButtonBase.CommandProperty, nameof(VpnViewModel.SaveDataForCommand), BindingMode.OneTime);
-            Bind(SaveDataForThirdButton, ButtonBase.CommandProperty, nameof(VpnViewModel.SaveDataForCommand), BindingMode.OneTime);
+            Bind(SaveDataForAnHourButton, ButtonBase.CommandProperty, nameof(VpnViewModel.SaveDataForCommand), BindingMode.OneTime);
+            Bind(SaveDataForThreeHoursButton, ButtonBase.CommandProperty, nameof(VpnViewModel.SaveDataForCommand), BindingMode.OneTime);
+            Bind(SaveDataUntilOffButton, ButtonBase.CommandProperty, nameof(VpnViewModel.SaveDataForCommand), BindingMode.OneTime);
 
             // These switches are OneWay: flipping one does not write back to BlockThreats or
             // BlockAds, and the next change notification from the view model resets it.
