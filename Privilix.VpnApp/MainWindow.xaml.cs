@@ -73,8 +73,8 @@ public sealed partial class MainWindow : Window
     {
         try
         {
-            using var handler = Privilix.VpnApp.HttpClients.EnterpriseTrustHandler();
-            using var client = Privilix.VpnApp.HttpClients.NewHttpClient(handler);
+            using var handler = HttpClients.EnterpriseTrustHandler();
+            using var client = HttpClients.NewHttpClient(handler);
             var response = await client.PostAsJsonAsync(
                 Enroll.Server.TrimEnd('/') + "/api/handoff/mint",
                 new { adminToken = Enroll.AdminToken });
@@ -86,8 +86,8 @@ public sealed partial class MainWindow : Window
             // The panel may have been closed, or closed and opened again, while the mint was out;
             // only a panel that is open and has no page yet gets one.
             if (!Enroll.AdminOpen || _web is not null) return;
-            _webFolder = Privilix.VpnApp.Services.WebUi.Prepare(Enroll.Server, session);
-            _web = new WebView2 { Source = new Uri(SystemPath.Combine(_webFolder, Privilix.VpnApp.Services.WebUi.Entry)) };
+            _webFolder = WebUi.Prepare(Enroll.Server, session);
+            _web = new WebView2 { Source = new Uri(SystemPath.Combine(_webFolder, WebUi.Entry)) };
             _web.NavigationCompleted += OnAdminNavigationCompleted;
             AdminHost.Child = _web;
             _scan = DispatcherQueue.CreateTimer();

@@ -23,7 +23,7 @@ public static class ErrorReporter
     public const string Product = "BelviRa VPN";
 
     // Override: XGVPN_ERRORS_URL; "off" disables sending entirely.
-    private static string Endpoint
+    private static string? Endpoint
     {
         get
         {

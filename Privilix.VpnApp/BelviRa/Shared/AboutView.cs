@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media.Animation;
-using UIWindowsAboutColor = Windows.UI.Color;
+using Color = Windows.UI.Color;
 
 namespace BelviRa.Shared;
 
@@ -34,7 +34,7 @@ public sealed class AboutView : UserControl
     /// Chooses the accent per theme each time it is read, which is why every build takes the
     /// colours of the current theme.
     /// </summary>
-    private UIWindowsAboutColor Accent => ActualTheme == ElementTheme.Dark ? _info.AccentOnDark : _info.Accent;
+    private Color Accent => ActualTheme == ElementTheme.Dark ? _info.AccentOnDark : _info.Accent;
 
     private static Microsoft.UI.Xaml.Media.Brush Sys(string key) =>
         (Microsoft.UI.Xaml.Media.Brush)Application.Current.Resources[key];
@@ -237,7 +237,7 @@ public sealed class AboutView : UserControl
         var badge = new Border
         {
             Width = 34, Height = 34, CornerRadius = new CornerRadius(10),
-            Background = new Microsoft.UI.Xaml.Media.SolidColorBrush(UIWindowsAboutColor.FromArgb(38, Accent.R, Accent.G, Accent.B)),
+            Background = new Microsoft.UI.Xaml.Media.SolidColorBrush(Color.FromArgb(38, Accent.R, Accent.G, Accent.B)),
             Child = new FontIcon { Glyph = glyph, FontSize = 16, Foreground = new Microsoft.UI.Xaml.Media.SolidColorBrush(Accent) }
         };
         head.Children.Add(badge);
@@ -303,8 +303,8 @@ public sealed class AboutView : UserControl
     /// Multiplies each channel by k to darken while keeping alpha; k must stay between 0 and 1 or
     /// the byte cast wraps. For example, 0xE4 (228) × 0.88 ≈ 200.6, which truncates to 200.
     /// </summary>
-    private static UIWindowsAboutColor Shade(UIWindowsAboutColor c, double k) =>
-        UIWindowsAboutColor.FromArgb(c.A, (byte)(c.R * k), (byte)(c.G * k), (byte)(c.B * k));
+    private static Color Shade(Color c, double k) =>
+        Color.FromArgb(c.A, (byte)(c.R * k), (byte)(c.G * k), (byte)(c.B * k));
 
     /// <summary>The icon arriving with a brief spring, so the page greets the eye before the words.</summary>
     private static void Pop(UIElement element)
