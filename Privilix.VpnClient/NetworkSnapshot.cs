@@ -57,7 +57,7 @@ public static class NetworkSnapshot
     public static string BeforePath => Path.Combine(DataFolder, "before.json");
     public static SortedDictionary<string, string> Capture()
     {
-        var o = new SortedDictionary<string, string>(StringComparer.Ordinal);
+        var settings = new SortedDictionary<string, string>(StringComparer.Ordinal);
         // The adapter GUID is braced and upper-cased to match the registry's interface subkey
         // names. Those names are also compared case-insensitively below.
         var ours = $"{{{WireGuardAdapter.AdapterGuid}}}".ToUpperInvariant();
@@ -74,7 +74,7 @@ public static class NetworkSnapshot
                 // no key. The VPN's own adapter is skipped, because it always carries the tunnel's
                 // DNS.
                 if (!string.IsNullOrEmpty(ns) && !g.Equals(ours, StringComparison.OrdinalIgnoreCase))
-                    o["dns:" + names.GetValueOrDefault(g.ToUpperInvariant(), g)] = ns;
+                    settings["dns:" + names.GetValueOrDefault(g.ToUpperInvariant(), g)] = ns;
             }
         }
 
@@ -85,7 +85,7 @@ public static class NetworkSnapshot
             var bytes = k?.GetValue("WinHttpSettings") as byte[];
             // The binary WinHTTP blob is reduced to 16 hex characters of its SHA-256. A change
             // shows up as a difference without the raw bytes being stored.
-            if (bytes is not null) o["proxy:winhttp"] = Convert.ToHexString(
+            if (bytes is not null) settings["proxy:winhttp"] = Convert.ToHexString(
                 System.Security.Cryptography.SHA256.HashData(bytes))[..16];
         }
         // Only domain and local account hives (S-1-5-21-) are read. Their _Classes companions hold
@@ -102,7 +102,7 @@ public static class NetworkSnapshot
             // A user with the proxy off and no PAC gets no key. "off" marks only a PAC without a
             // manual proxy.
             if (enabled || !string.IsNullOrEmpty(pac))
-                o["proxy:" + user] = (enabled ? server : "off")
+                settings["proxy:" + user] = (enabled ? server : "off")
                     + (string.IsNullOrEmpty(pac) ? string.Empty : " pac " + pac);
         }
 
@@ -110,7 +110,7 @@ public static class NetworkSnapshot
         var hosts = Path.Combine(Environment.SystemDirectory, @"drivers\etc\hosts");
         if (File.Exists(hosts))
         {
-            try { o["hosts:file"] = Convert.ToHexString(
+            try { settings["hosts:file"] = Convert.ToHexString(
                 System.Security.Cryptography.SHA256.HashData(File.ReadAllBytes(hosts)))[..16]; }
             catch (IOException) { }
             catch (UnauthorizedAccessException) { }
@@ -127,7 +127,7 @@ public static class NetworkSnapshot
         }
         // Subkey names from both policy roots are sorted ordinally and joined, so the value is
         // stable across runs and any rule added or removed changes it.
-        if (policies.Count > 0) o["nrpt:rules"] = string.Join(",", policies.Order(StringComparer.Ordinal));
+        if (policies.Count > 0) settings["nrpt:rules"] = string.Join(",", policies.Order(StringComparer.Ordinal));
 
         // Firewall rules carrying our name, by hash.
         using var fw = Open(Microsoft.Win32.Registry.LocalMachine,
@@ -137,7 +137,7 @@ public static class NetworkSnapshot
             // A rule is recorded only when its text mentions WireGuard or BelviRa, so unrelated
             // firewall churn never appears.
             if (fw?.GetValue(valueName) is not string rule || !Mentions(rule)) continue;
-            o["firewall:" + valueName] = Convert.ToHexString(
+            settings["firewall:" + valueName] = Convert.ToHexString(
                 System.Security.Cryptography.SHA256.HashData(Encoding.UTF8.GetBytes(rule)))[..12];
         }
 
@@ -150,7 +150,7 @@ public static class NetworkSnapshot
             // missing.
             if (!Mentions(name) || name.Equals(ServiceName, StringComparison.OrdinalIgnoreCase)) continue;
             using var sub = Open(services, name);
-            o["service:" + name] = "start " + (sub?.GetValue("Start") ?? "?");
+            settings["service:" + name] = "start " + (sub?.GetValue("Start") ?? "?");
         }
 
         // Drivers the installer put into the store.
@@ -158,16 +158,16 @@ public static class NetworkSnapshot
         // Any driver store package whose name starts with wireguard.inf_ counts. Several versions
         // still yield the single key driver:wireguard.
         if (store?.GetSubKeyNames().Any(n => n.StartsWith("wireguard.inf_", StringComparison.OrdinalIgnoreCase)) == true)
-            o["driver:wireguard"] = "in the driver store";
+            settings["driver:wireguard"] = "in the driver store";
 
         // Adapters and network profiles carrying our name.
         foreach (var iface in SafeAdapters().Where(a => Mentions(a.Name) || Mentions(a.Description)))
-            o["adapter:" + iface.Name] = iface.Description;
+            settings["adapter:" + iface.Name] = iface.Description;
         using var profiles = Open(Microsoft.Win32.Registry.LocalMachine, Profiles);
         foreach (var id in profiles?.GetSubKeyNames() ?? [])
         {
             using var sub = Open(profiles, id);
-            if (sub?.GetValue("ProfileName") is string pn && Mentions(pn)) o["profile:" + pn] = id;
+            if (sub?.GetValue("ProfileName") is string pn && Mentions(pn)) settings["profile:" + pn] = id;
         }
 
         // Per-interface TCP/IP parameters left for our adapter, per family.
@@ -177,17 +177,17 @@ public static class NetworkSnapshot
             // The key only records whether a parameter subkey exists for the VPN adapter GUID
             // under each stack. Its values are not read.
             using var sub = Open(Microsoft.Win32.Registry.LocalMachine, root + @"\" + ours);
-            if (sub is not null) o["tcpip:BelviRa VPN (" + family + ")"] = "present";
+            if (sub is not null) settings["tcpip:BelviRa VPN (" + family + ")"] = "present";
         }
 
         // Persistent routes.
         using var routes = Open(Microsoft.Win32.Registry.LocalMachine,
             @"SYSTEM\CurrentControlSet\Services\Tcpip\Parameters\PersistentRoutes");
-        foreach (var route in routes?.GetValueNames() ?? []) o["route:" + route] = "persistent";
+        foreach (var route in routes?.GetValueNames() ?? []) settings["route:" + route] = "persistent";
 
         // Our own data folder.
-        if (Directory.Exists(DataFolder)) o["folder:" + DataFolder] = "present";
-        return o;
+        if (Directory.Exists(DataFolder)) settings["folder:" + DataFolder] = "present";
+        return settings;
     }
 
     /// <summary>Every key whose value differs between the two snapshots, the VPN's own keys first.
