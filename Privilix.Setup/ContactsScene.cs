@@ -59,15 +59,15 @@ internal sealed class ContactsScene : Scene
             var row = rows[i];
             var (scale, move, rot) = Effects.GetTransforms(row);
             // Rows slide in one after another, 0.16 s apart, each settling 0.75 s after its start.
-            var st = 0.2 + i * 0.16;
+            var start = 0.2 + i * 0.16;
             var drift = i % 2 == 0 ? -9.0 : 8.0;
             // Holds off-canvas at −330 until its start, nudges right 40 px at 7.6 s, then jumps
             // back to −330 to restart.
-            Effects.Loop(move, TranslateTransform.XProperty, 8.4, 5.6, (0, -330), (st, -330), (st + 0.75, 0), (6.9, 0), (7.6, 40), (8.4, -330));
-            Effects.Loop(rot, RotateTransform.AngleProperty, 8.4, 5.6, (0, drift), (st, drift), (st + 0.75, 0), (8.4, 0));
+            Effects.Loop(move, TranslateTransform.XProperty, 8.4, 5.6, (0, -330), (start, -330), (start + 0.75, 0), (6.9, 0), (7.6, 40), (8.4, -330));
+            Effects.Loop(rot, RotateTransform.AngleProperty, 8.4, 5.6, (0, drift), (start, drift), (start + 0.75, 0), (8.4, 0));
             // The duplicate row fades out at 3.9 s while the others stay until 7.5 s.
-            var o = i == 3 ? 3.9 : 7.5;
-            Effects.Loop(row, UIElement.OpacityProperty, 8.4, 5.6, (0, 0), (st, 0), (st + 0.4, 1), (o - 0.4, 1), (o, 0), (8.4, 0));
+            var fadeOut = i == 3 ? 3.9 : 7.5;
+            Effects.Loop(row, UIElement.OpacityProperty, 8.4, 5.6, (0, 0), (start, 0), (start + 0.4, 1), (fadeOut - 0.4, 1), (fadeOut, 0), (8.4, 0));
             if (i == 3)
             {
                 // Row 3 rises 104 px, two row pitches, onto row 1 and shrinks to 0.86 while

@@ -47,12 +47,12 @@ internal sealed class CopiesScene : Scene
             var card = cards[i];
             var (scale, move, _) = Effects.GetTransforms(card);
             // Cards pop in 0.09 s apart, scaling from 0.5 to 1.
-            var st = 0.15 + i * 0.09;
+            var start = 0.15 + i * 0.09;
             // Moved cards fade out at 3.75 s, just after landing on their target at 3.7 s.
-            var o = moves.ContainsKey(i) ? 3.75 : 7.5;
-            Effects.Loop(card, UIElement.OpacityProperty, 8.4, 5.6, (0, 0), (st, 0), (st + 0.35, 1), (o - 0.35, 1), (o, 0), (8.4, 0));
-            Effects.Loop(scale, ScaleTransform.ScaleXProperty, 8.4, 5.6, (0, 0.5), (st, 0.5), (st + 0.45, 1), (8.4, 1));
-            Effects.Loop(scale, ScaleTransform.ScaleYProperty, 8.4, 5.6, (0, 0.5), (st, 0.5), (st + 0.45, 1), (8.4, 1));
+            var fadeOut = moves.ContainsKey(i) ? 3.75 : 7.5;
+            Effects.Loop(card, UIElement.OpacityProperty, 8.4, 5.6, (0, 0), (start, 0), (start + 0.35, 1), (fadeOut - 0.35, 1), (fadeOut, 0), (8.4, 0));
+            Effects.Loop(scale, ScaleTransform.ScaleXProperty, 8.4, 5.6, (0, 0.5), (start, 0.5), (start + 0.45, 1), (8.4, 1));
+            Effects.Loop(scale, ScaleTransform.ScaleYProperty, 8.4, 5.6, (0, 0.5), (start, 0.5), (start + 0.45, 1), (8.4, 1));
             if (moves.TryGetValue(i, out var target))
             {
                 // Offset in whole grid steps: card 6 (row 2, col 0) to 2 (row 0, col 2) gives dx =
