@@ -780,7 +780,7 @@ namespace Privilix.Setup
         /// <summary>
         /// A retry reruns the job that failed.
         /// </summary>
-        private void OnRetry(object sender, RoutedEventArgs e) => RunAsync(_job == Job.Remove ? Job.Remove : _job);
+        private void OnRetry(object sender, RoutedEventArgs e) => RunAsync(_job);
 
         private void OnOpenLog(object sender, RoutedEventArgs e)
         {
